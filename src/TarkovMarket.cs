@@ -136,10 +136,7 @@ public class TarkovMarketItem
             var price = traderPrice;
             if (avg24hPrice > traderPrice)
                 price = avg24hPrice;
-            // Both operands are long, so this is integer division and the fraction is dropped
-            // before the result becomes a float: 250 / 3 gives 83, not 83.33. A zero slot count
-            // throws DivideByZeroException.
-            return price / slots;
+            return (float)price / slots;
         }
     }
 
