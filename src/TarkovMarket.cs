@@ -7,26 +7,27 @@ public class TarkovMarket
 {
     //ApiKey
     private static string _apiKey = "Add your api key here";
+    private static string _apiAddress = Environment.GetEnvironmentVariable("TARKOV_MARKET_API") ?? "https://api.tarkov-market.app";
 
     public static async Task<List<TarkovMarketItem>> GetItemsAsync(string itemName)
     {
         // The name is inserted without URL escaping, so spaces, "&" or "#" in it change the query
         // that is sent.
-        var address = $"https://api.tarkov-market.app/api/v1/item?q={itemName}";
+        var address = $"{_apiAddress}/api/v1/item?q={itemName}";
 
         return await GetItemsFromAddressAsync(address);
     }
 
     public static async Task<List<TarkovMarketItem>> GetAllItemsAsync()
     {
-        var address = $"https://api.tarkov-market.app/api/v1/items/all";
+        var address = $"{_apiAddress}/api/v1/items/all";
 
         return await GetItemsFromAddressAsync(address);
     }
     
     public static async Task<List<TarkovMarketItem>> GetItemsByTagAsync(string tag)
     {
-        var address = $"https://api.tarkov-market.app/api/v1/items/all?tags={tag}";
+        var address = $"{_apiAddress}/api/v1/items/all?tags={tag}";
 
         return await GetItemsFromAddressAsync(address);
     }
@@ -35,7 +36,7 @@ public class TarkovMarket
     {
         // Tags are sent as one comma-separated value. An empty sequence sends an empty tags
         // parameter.
-        var address = $"https://api.tarkov-market.app/api/v1/items/all?tags={string.Join(',',tags)}";
+        var address = $"{_apiAddress}/api/v1/items/all?tags={string.Join(',',tags)}";
 
         return await GetItemsFromAddressAsync(address);
     }
