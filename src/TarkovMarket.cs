@@ -11,9 +11,7 @@ public class TarkovMarket
 
     public static async Task<List<TarkovMarketItem>> GetItemsAsync(string itemName)
     {
-        // The name is inserted without URL escaping, so spaces, "&" or "#" in it change the query
-        // that is sent.
-        var address = $"{_apiAddress}/api/v1/item?q={itemName}";
+        var address = $"{_apiAddress}/api/v1/item?q={Uri.EscapeDataString(itemName)}";
 
         return await GetItemsFromAddressAsync(address);
     }

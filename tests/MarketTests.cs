@@ -40,6 +40,7 @@ public class MarketTests : IClassFixture<StubServer>
         var items = await TarkovMarket.GetItemsAsync("salewa");
         Assert.Equal(new[] { "Salewa first aid kit" }, Names(items));
         Assert.Equal(2, items[0].slots);
+        Assert.Equal(new[] { "#FireKlean gun lube" }, Names(await TarkovMarket.GetItemsAsync("#FireKlean gun lube")));
     }
 
     [Fact]
